@@ -2,7 +2,6 @@ using ChoETL;
 using CsvHelper;
 using CsvHelper.Configuration;
 using Newtonsoft.Json;
-using SquirrelLib;
 using System.Data;
 using System.Globalization;
 using System.IO;
