@@ -61,6 +61,17 @@ namespace TrackPilotOrderUpload.Helper
 
         public static AppUrls GetAppUrls()
         {
+            var appUrls = GetDefaultAppUrls();
+
+            // A set ApiUrl setting points the upload at another order service.
+            if (!string.IsNullOrEmpty(Properties.Settings.Default.ApiUrl))
+                appUrls.ApiUrl = Properties.Settings.Default.ApiUrl;
+
+            return appUrls;
+        }
+
+        private static AppUrls GetDefaultAppUrls()
+        {
             // Any app version containing "dev" uses the development API and release repository.
             if (!Properties.Settings.Default.AppVersion.Contains("dev"))
                 return new AppUrls
