@@ -41,8 +41,7 @@ namespace TrackPilotOrderUpload.Helper
                     }
                 });
 
-            // The write is not awaited, so it may still be running when this method returns.
-            File.WriteAllTextAsync(path, jsonString);
+            File.WriteAllText(path, jsonString);
         }
 
         public static UserSettings UseSettings()

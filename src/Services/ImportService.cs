@@ -89,9 +89,8 @@ static class ImportService
         // The log folder sits one level above the executable's folder.
         var directory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\..\\", "log");
         Directory.CreateDirectory(directory);
-        // Second resolution only: two uploads within the same second write to the same file and
-        // the later one replaces the earlier.
-        var fileName = Path.Combine(directory, $"Log_{DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss")}.json");
+        // Two uploads within the same second get Log_...(1).json and so on, so no log is replaced.
+        var fileName = UniqueFilePath.GetUniquePath(Path.Combine(directory, $"Log_{DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss")}.json"));
         var logFile = new LogFile();
         var responseString = await response.Content.ReadAsStringAsync();
         // Only an error body is parsed as a LogFile; a body that is not that JSON is ignored and
