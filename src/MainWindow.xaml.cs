@@ -75,6 +75,7 @@ namespace TrackPilotOrderUpload
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             AddNavigationLinks();
+            VersionLabel.Text = "Version " + Properties.Settings.Default.AppVersion;
             // One-shot timer with period Infinite. ProcessFileQueueAsync re-arms it only after a
             // pass finishes, so queue passes never overlap.
             processingTimer = new System.Threading.Timer(ProcessFileQueueAsync, null, pollInterval, System.Threading.Timeout.Infinite);

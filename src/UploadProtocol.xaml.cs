@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -19,8 +20,8 @@ namespace TrackPilotOrderUpload
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Newest first. Convert.ToDateTime parses log.Date with the current culture.
-            var logs = ProcessLogFiles().OrderByDescending(log => Convert.ToDateTime(log.Date)).ToList();
+            // Newest first. log.Date is parsed in the format ImportService.LogResponse writes it.
+            var logs = ProcessLogFiles().OrderByDescending(log => DateTime.ParseExact(log.Date, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture)).ToList();
 
             foreach (var log in logs)
             {
