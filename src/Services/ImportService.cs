@@ -70,21 +70,23 @@ static class ImportService
     {
         var userSettings = SettingsHelper.UseSettings();
         var token = userSettings.ApiToken;
-        // Sets the token on the shared client on every call so a changed setting takes effect on
-        // the next upload.
-        client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(token);
         try
         {
+            // Sets the token on the shared client on every call so a changed setting takes effect
+            // on the next upload; an empty token or one with a space fails here and is logged.
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(token);
             var response = await client.PostAsJsonAsync(apiUrl, orders);
             await LogResponse(response, file);
             return response;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            return new HttpResponseMessage(System.Net.HttpStatusCode.InternalServerError);
+            var response = new HttpResponseMessage(System.Net.HttpStatusCode.InternalServerError);
+            await LogResponse(response, file, ex);
+            return response;
         }
     }
-    private static async Task LogResponse(HttpResponseMessage response, OrderFile file, ApplicationException? exception = null)
+    private static async Task LogResponse(HttpResponseMessage response, OrderFile file, Exception? exception = null)
     {
         // The log folder sits one level above the executable's folder.
         var directory = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\..\\", "log");
@@ -128,7 +130,7 @@ static class ImportService
             Delimiter = ";"
         };
         var records = new List<List<string>>();
-        using (var reader = new StreamReader(filePath, encoding))
+        using (var reader = new StreamReader(new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encoding))
         using (var csv = new CsvReader(reader, configuration))
         {
             while (csv.Read())
@@ -141,10 +143,16 @@ static class ImportService
         // An empty file yields an empty stream rather than a lone header.
         if (records.Any())
         {
+            // The header pass skips columns with an empty header, so their cells leave every row
+            // too and the values stay under their own headers.
+            var emptyHeaderColumns = records[0].Select((h, i) => string.IsNullOrWhiteSpace(h) ? i : -1).ToHashSet();
+            records = records.Select(r => r.Where((c, i) => !emptyHeaderColumns.Contains(i)).ToList()).ToList();
+            var fileHeader = records[0];
             records.RemoveAt(0);
             // Every column marked NOIMPORT gets its index appended, e.g. NOIMPORT at positions 2
-            // and 5 becomes NOIMPORT2 and NOIMPORT5, so the headers stay unique.
-            records.Insert(0, newHeader.Select((h, i) => h == "NOIMPORT" ? $"{h}{i}" : h).ToList());
+            // and 5 becomes NOIMPORT2 and NOIMPORT5, so the headers stay unique. Without a read
+            // header, the file's own header row is kept.
+            records.Insert(0, (newHeader ?? fileHeader).Select((h, i) => h == "NOIMPORT" ? $"{h}{i}" : h).ToList());
             var csvWriter = new CsvWriter(writer, configuration);
             foreach (var record in records)
             {
@@ -160,7 +168,7 @@ static class ImportService
         return stream;
     }
     /// <summary>
-    /// Returns null when no header could be read; the caller passes it on as the new header.
+    /// Returns null when no header could be read; the caller then keeps the file's own header.
     /// </summary>
     private static IEnumerable<string> ReadHeaders(string filePath)
     {
@@ -209,7 +217,7 @@ static class ImportService
     {
         try
         {
-            using var fileStream = File.OpenWrite(filePath);
+            using var fileStream = File.Open(filePath, FileMode.Open, FileAccess.Write);
             return false;
         }
         catch (Exception)

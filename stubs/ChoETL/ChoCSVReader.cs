@@ -87,14 +87,19 @@ namespace ChoETL
 
             var header = parser.Read() ?? Array.Empty<string>();
             columnFields = new PropertyInfo[header.Length];
-            Context.Headers = new string[header.Length];
+            var headers = new List<string>();
             for (var i = 0; i < header.Length; i++)
             {
                 var name = header[i].Trim();
                 var field = fields.FirstOrDefault(f => string.Equals(f.Name, name, comparison));
                 columnFields[i] = field.Property;
-                Context.Headers[i] = field.Property != null ? field.Name : name;
+                if (name.Length != 0 || !Configuration.FileHeaderConfiguration.IgnoreColumnsWithEmptyHeader)
+                {
+                    headers.Add(field.Property != null ? field.Name : name);
+                }
             }
+
+            Context.Headers = headers.ToArray();
         }
 
         private void SetField(T record, PropertyInfo property, string text)
@@ -183,7 +188,8 @@ namespace ChoETL
     public class ChoCSVReaderContext
     {
         /// <summary>
-        /// The header cells in their columns' order once the header is read, else null.
+        /// The header cells in their columns' order once the header is read, else null; with
+        /// IgnoreColumnsWithEmptyHeader, empty ones are left out.
         /// </summary>
         public string[] Headers { get; set; }
     }
@@ -208,7 +214,8 @@ namespace ChoETL
     {
         public bool HasHeaderRecord { get; set; } = true;
         public bool IgnoreCase { get; set; }
-        // Empty headers never match a field, so their columns are never read.
+        // Empty headers never match a field, so their columns are never read; with
+        // IgnoreColumnsWithEmptyHeader they are also left out of Context.Headers.
         public bool IgnoreHeader { get; set; }
         public bool IgnoreColumnsWithEmptyHeader { get; set; }
     }

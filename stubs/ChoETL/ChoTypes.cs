@@ -61,7 +61,7 @@ namespace ChoETL
         /// </summary>
         public static Encoding GetEncodingFromFile(string path)
         {
-            using var reader = new StreamReader(path, new UTF8Encoding(false, true), true);
+            using var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), new UTF8Encoding(false, true), true);
             try
             {
                 reader.ReadToEnd();

@@ -31,10 +31,10 @@ public class ImportServiceTests
         Server = new OrderApiServer($"http://127.0.0.1:{port}/", Token);
     }
 
-    private static async Task<(HttpResponseMessage Response, JsonNode Log)> Import(string csv)
+    private static async Task<(HttpResponseMessage Response, JsonNode Log)> Import(string csv, string token = Token)
     {
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        SettingsHelper.UpdateSettings(new UserSettings { ApiToken = Token });
+        SettingsHelper.UpdateSettings(new UserSettings { ApiToken = token });
         var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "orders.csv");
         File.WriteAllText(path, csv);
         Directory.CreateDirectory(LogDirectory);
@@ -50,9 +50,9 @@ public class ImportServiceTests
     public async Task ImportPostsEveryRowAsAnOrderAndLogsTheSuccess()
     {
         var (response, log) = await Import(
-            "ordernumber;NOIMPORT;customernumber;name;street;zip;city;NOIMPORT;windowfrom1;windowto1;idletimeorder;barcodes;weight\n" +
-            "A-1;x;K-1;Muster GmbH;Hauptstr. 1;12345;Berlin;y;08:00;12:00;0:15:00;111, 222;52,5\n" +
-            "A-2;x;K-2\n");
+            "ordernumber;NOIMPORT;;customernumber;name;street;zip;city;NOIMPORT;windowfrom1;windowto1;idletimeorder;barcodes;weight\n" +
+            "A-1;x;z;K-1;Muster GmbH;Hauptstr. 1;12345;Berlin;y;08:00;12:00;0:15:00;111, 222;52,5\n" +
+            "A-2;x;;K-2\n");
 
         Assert.True(response.IsSuccessStatusCode);
         Assert.True((bool)log["isSuccess"]!);
@@ -93,6 +93,16 @@ public class ImportServiceTests
         Assert.Equal(batchesBefore, Server.ReceivedBatches.Count);
         Assert.False((bool)log["isSuccess"]!);
         Assert.Contains("WindowFrom1", (string?)log["message"]);
+    }
+
+    [Fact]
+    public async Task ATokenTheHeaderCannotCarryFailsTheUploadWithALog()
+    {
+        var (response, log) = await Import("OrderNumber;Customernumber\nA-6;K-6\n", "abc def");
+
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        Assert.False((bool)log["isSuccess"]!);
+        Assert.Contains("abc def", (string?)log["message"]);
     }
 
     [Fact]
