@@ -47,6 +47,7 @@ namespace TrackPilotOrderUpload
             {
                 // Another instance of the application is already running, so close this one.
                 Current.Shutdown();
+                return;
             }
 
             mainWindow.Show();

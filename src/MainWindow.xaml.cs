@@ -228,52 +228,60 @@ namespace TrackPilotOrderUpload
 
         private async void ProcessFileQueueAsync(object state = null)
         {
-            // Works on a snapshot, because the loop removes entries from importQueue while
-            // iterating.
-            var files = importQueue.ToList();
-            // Runs on the UI thread, because importQueue and Feedbacks are also changed from UI
-            // handlers.
-            await Dispatcher.Invoke(async () =>
+            // A failed pass must neither end the process nor leave the timer unarmed; files still
+            // queued are retried on the next pass.
+            try
             {
-                foreach (OrderFile file in files)
+                // Works on a snapshot taken on the UI thread, because the loop removes entries
+                // from importQueue while iterating.
+                var files = Dispatcher.Invoke(() => importQueue.ToList());
+                // Runs on the UI thread, because importQueue and Feedbacks are also changed from UI
+                // handlers.
+                await Dispatcher.Invoke(async () =>
                 {
-                    Feedback feedback = GetFeedbackForFile(file);
-
-                    // A locked file stays in the queue and is retried on the next timer pass.
-                    if (ImportService.IsFileInUse(file.Path))
+                    foreach (OrderFile file in files)
                     {
-                        UpdateFeedbackStatus(feedback, SuccessStatus.InUse);
-                        continue;
+                        Feedback feedback = GetFeedbackForFile(file);
+
+                        // A locked file stays in the queue and is retried on the next timer pass.
+                        if (ImportService.IsFileInUse(file.Path))
+                        {
+                            UpdateFeedbackStatus(feedback, SuccessStatus.InUse);
+                            continue;
+                        }
+
+                        UpdateFeedbackStatus(feedback, SuccessStatus.InProgress);
+                        var response = await ImportService.ProcessFile(file);
+                        
+                        // The file leaves the queue whatever the result. A failed file stays in the
+                        // folder and is queued again only by a new watcher event or a rescan.
+                        importQueue.RemoveAll(f => f.Path == file.Path);
+
+                        var responseString = await response.Content.ReadAsStringAsync();
+                        var isTimedOut = ImportService.IsTimedOut(responseString);
+                        // A response judged timed out by ImportService.IsTimedOut counts as Success,
+                        // regardless of the HTTP status code.
+                        SuccessStatus statusCode = isTimedOut || response.IsSuccessStatusCode ? SuccessStatus.Success : SuccessStatus.Error;
+
+                        // Update view.
+                        UpdateFeedbackStatus(feedback, statusCode);
+
+                        // Show toaster message.
+                        SendNotification(statusCode, file);
+                        AddProcessedDirectory();
+
+                        // Only successful files are moved. AddProcessedDirectory just above creates
+                        // the subfolder when the order folder exists.
+                        if (statusCode == SuccessStatus.Success && Directory.Exists(Path.Combine(orderFolderPath, "Verarbeitet")))
+                        {
+                            File.Move(file.Path, UniqueFilePath.GetUniquePath(Path.Combine(orderFolderPath, "Verarbeitet", file.Name)));
+                        }
                     }
-
-                    UpdateFeedbackStatus(feedback, SuccessStatus.InProgress);
-                    var response = await ImportService.ProcessFile(file);
-                    
-                    // The file leaves the queue whatever the result. A failed file stays in the
-                    // folder and is queued again only by a new watcher event or a rescan.
-                    importQueue.RemoveAll(f => f.Path == file.Path);
-
-                    var responseString = await response.Content.ReadAsStringAsync();
-                    var isTimedOut = ImportService.IsTimedOut(responseString);
-                    // A response judged timed out by ImportService.IsTimedOut counts as Success,
-                    // regardless of the HTTP status code.
-                    SuccessStatus statusCode = isTimedOut || response.IsSuccessStatusCode ? SuccessStatus.Success : SuccessStatus.Error;
-
-                    // Update view.
-                    UpdateFeedbackStatus(feedback, statusCode);
-
-                    // Show toaster message.
-                    SendNotification(statusCode, file);
-                    AddProcessedDirectory();
-
-                    // Only successful files are moved. AddProcessedDirectory just above creates
-                    // the subfolder when the order folder exists.
-                    if (statusCode == SuccessStatus.Success && Directory.Exists(Path.Combine(orderFolderPath, "Verarbeitet")))
-                    {
-                        File.Move(file.Path, UniqueFilePath.GetUniquePath(Path.Combine(orderFolderPath, "Verarbeitet", file.Name)));
-                    }
-                }
-            });
+                });
+            }
+            catch (Exception)
+            {
+            }
 
             processingTimer.Change(pollInterval, System.Threading.Timeout.Infinite);
         }

@@ -50,7 +50,7 @@ namespace TrackPilotOrderUpload
 
                     logs = logs.Concat(entriesWithErrors).ToList();
                 }
-                else
+                else if (log is not null)
                 {
                     logs.Add(MapToEntry(log));
                 }

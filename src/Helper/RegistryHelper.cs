@@ -12,7 +12,7 @@ namespace TrackPilotOrderUpload.Helper
         /// </summary>
         public static void ToggleAutostart(bool enable)
         {
-            var reg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+            using var reg = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
 
             if (enable)
             {
@@ -28,7 +28,7 @@ namespace TrackPilotOrderUpload.Helper
         {
             // The view is chosen by OS bitness so the lookup finds the same key whether the
             // process runs as 32 or 64 bit.
-            RegistryKey localMachineKey = Environment.Is64BitOperatingSystem ? RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64) : RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+            using RegistryKey localMachineKey = Environment.Is64BitOperatingSystem ? RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64) : RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
 
             return localMachineKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run")?.GetValue("TrackPilotOrderUpload") != null;
         }

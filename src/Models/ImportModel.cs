@@ -152,10 +152,7 @@ namespace TrackPilotOrderUpload.Models
         public string? CustomerType { get; set; }
         [CSVRecordField(173, nameof(AutomaticOrderCreationDays))]
         public int[] AutomaticOrderCreationDays { get; set; }
-        /// <summary>
-        /// WindowsFrom has no CSVRecordField attribute, unlike WindowsTo below it, so it is not
-        /// given a position from the file.
-        /// </summary>
+        [CSVRecordField(175, nameof(WindowsFrom))]
         public TimeSpan?[] WindowsFrom { get; set; }
         [CSVRecordField(178, nameof(WindowsTo))]
         public TimeSpan?[] WindowsTo { get; set; }
