@@ -28,9 +28,9 @@ namespace TrackPilotOrderUpload.Helper
         {
             // The view is chosen by OS bitness so the lookup finds the same key whether the
             // process runs as 32 or 64 bit.
-            using RegistryKey localMachineKey = Environment.Is64BitOperatingSystem ? RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64) : RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+            using RegistryKey currentUserKey = Environment.Is64BitOperatingSystem ? RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64) : RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
 
-            return localMachineKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run")?.GetValue("TrackPilotOrderUpload") != null;
+            return currentUserKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run")?.GetValue("TrackPilotOrderUpload") != null;
         }
     }
 }

@@ -43,8 +43,8 @@ static class ImportService
         var headerList = ReadHeaders(file.Path);
         await using var importStream = GetStreamWithReplacedHeader(file.Path, headerList);
         // ThrowAndStopOnMissingField off lets short rows map with the absent fields left unset.
-        using var isReader = new ChoCSVReader<ImportModel>(importStream, null);
-        isReader.Configure(configuration =>
+        using var reader = new ChoCSVReader<ImportModel>(importStream, null);
+        reader.Configure(configuration =>
         {
             configuration.Delimiter = ";";
             configuration.ThrowAndStopOnMissingField = false;
@@ -55,7 +55,7 @@ static class ImportService
         {
             // ToList forces every row to map before anything is sent, so a mapping
             // ApplicationException uploads nothing.
-            var orders = isReader.Select(ImportModelMapper.ToOrderApiModel).ToList();
+            var orders = reader.Select(ImportModelMapper.ToOrderApiModel).ToList();
             var requestResult = await SendOrdersToApi(orders, file);
             return requestResult;
         }
@@ -207,7 +207,7 @@ static class ImportService
         {
             stream.Seek(0, SeekOrigin.Begin);
         }
-        return reader.Context.Headers is IEnumerable<string> paremters ? paremters.ToList() : null;
+        return reader.Context.Headers is IEnumerable<string> headers ? headers.ToList() : null;
     }
     /// <summary>
     /// Treats any failure to open for writing, including a missing file or denied access, as in
