@@ -33,7 +33,7 @@ namespace TrackPilotOrderUpload
         {
             // Logs are read from a "log" folder one level above the executable's directory.
             var directoryPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\..\\log";
-            var files = Directory.GetFiles(Path.Combine(directoryPath));
+            var files = Directory.GetFiles(directoryPath);
             List<UploadRequestModel> logs = new();
 
             foreach (var file in files)

@@ -111,7 +111,7 @@ static class ImportService
         logFile.Date = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss");
         // A timeout counts as success because the batch may have been accepted even though no
         // reply arrived in time.
-        var isTimedOut = logFile.IsSuccess = IsTimedOut(responseString) || response.IsSuccessStatusCode;
+        logFile.IsSuccess = IsTimedOut(responseString) || response.IsSuccessStatusCode;
         if (exception != null)
         {
             logFile.Message = exception.Message;
